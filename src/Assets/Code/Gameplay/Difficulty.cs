@@ -1,0 +1,9 @@
+namespace IxveRio.DigDig.Assets.Code.Gameplay
+{
+    public enum Difficulty
+    {
+        Easy,
+        Medium,
+        Hard
+    }
+}

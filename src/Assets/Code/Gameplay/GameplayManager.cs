@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace IxveRio.DigDig.Assets.Code.Gameplay
+{
+    public class GameplayManager : MonoBehaviour
+    {
+        public Difficulty Difficulty;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace IxveRio.DigDig.Assets.Code.Other
+{
+    public class MainMenu : MonoBehaviour
+    {
+     
+    }
+}

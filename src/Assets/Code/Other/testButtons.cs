@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class testButtons : MonoBehaviour {
+    public void Test()
+    {
+        Debug.Log("Click");
+    }
+}
