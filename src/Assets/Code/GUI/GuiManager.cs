@@ -58,6 +58,8 @@ namespace IxveRio.DigDig.Assets.Code.GUI
 
         public RectTransform TutorialScreen;
 
+        public string MoreGamesURL;
+
         #endregion
 
         #region Event Handlers
@@ -403,6 +405,8 @@ namespace IxveRio.DigDig.Assets.Code.GUI
 
         public void ConfirmTweet()
         {
+            Application.OpenURL("https://twitter.com/intent/tweet?text=" + Uri.EscapeDataString(TwitterInputField.text));
+            TwitterPanel.gameObject.SetActive(false);
         }
 
         public void ShowCustomization()
@@ -428,6 +432,7 @@ namespace IxveRio.DigDig.Assets.Code.GUI
 
         public void ShowMoreGames()
         {
+            Application.OpenURL(MoreGamesURL);
         }
 
         #endregion
