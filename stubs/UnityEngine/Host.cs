@@ -115,10 +115,13 @@ namespace UnityEngine
             Down.Clear();
             if (_loading != null)
             {
-                if (_loading.progress >= 1f)
+                if (_loading.isDone)
+                {
+                    LoadScene(_loadingScene);
+                }
+                else if (_loading.progress >= 1f)
                 {
                     _loading.isDone = true;
-                    LoadScene(_loadingScene);
                 }
                 else
                 {
