@@ -57,7 +57,7 @@ namespace IxveRio.DigDig.Player
             var preGame = Group("PreGame", canvas, false);
             gui.PreGameplayObjects = new[] { preGame.gameObject };
             gui.PregameplayGoldCounter = Label("PreGameGold", preGame, "0");
-            gui.BestRun = Label("BestRun", preGame, "best 0");
+            gui.BestRun = Label("BestRun", preGame, "");
             Click("CustomizeButton", preGame, "Customize", gui.ShowCustomization);
             var music = Click("MusicButton", preGame, "MusicOn", null);
             var toggle = music.gameObject.AddComponent<ToggleButton>();

@@ -90,10 +90,11 @@ namespace IxveRio.DigDig.Tests
         [InlineData(BlockType.Stone, 0, 50, 2, "")]
         [InlineData(BlockType.Clay, 0, 40, 3, "")]
         [InlineData(BlockType.Obsidian, 0, 50, 0, "")]
-        public void EachBlockHasItsEffect(BlockType type, int gold, int fuel, int lives, string pickUp)
+        [InlineData(BlockType.TimeBonus, 0, 100, 3, "+30 Fuel", 90)]
+        public void EachBlockHasItsEffect(BlockType type, int gold, int fuel, int lives, string pickUp, int fuelBefore = 50)
         {
             var player = Playing("PlayerGold", 10);
-            Digger.Fuel = 50;
+            Digger.Fuel = fuelBefore;
 
             Dig(player, type);
 
@@ -204,6 +205,7 @@ namespace IxveRio.DigDig.Tests
             Assert.Equal("best 2", gui.BestRun.text);
             Assert.Equal("0", gui.DepthCounter.text);
             Assert.Equal(3, Digger.Lives);
+            Assert.All(gui.Hearts, h => Assert.Equal("HeartFull", h.sprite.name));
             Assert.Equal(new Vector3(0, 4.5f, 0), Digger.transform.position);
             Assert.Same(top, Next());
             Assert.True(Object.FindObjectsOfType<Block>().All(b => b.BlockType == BlockType.Dirt));

@@ -44,11 +44,6 @@ namespace UnityEngine
         {
             return new Vector3(v.x, v.y, 0);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0:0.0}, {1:0.0})", x, y);
-        }
     }
 
     public struct Vector3
@@ -93,11 +88,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b)
         {
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        }
-
-        public override string ToString()
-        {
-            return string.Format("({0:0.0}, {1:0.0}, {2:0.0})", x, y, z);
         }
     }
 
