@@ -184,7 +184,8 @@ namespace IxveRio.DigDig.Player
 
             var fumes = World<ToxicFumes>("ToxicFumes", null, new Vector3(0, 0, 0));
             fumes.Alpha = 0.6f;
-            World<SpriteRenderer>("Fumes", fumes.transform, new Vector3(0, 0, 0)).sprite = Art("ToxicFumes");
+            World<SpriteRenderer>("FumesLeft", fumes.transform, new Vector3(-0.5f, 0, 0)).sprite = Art("ToxicFumes");
+            World<SpriteRenderer>("FumesRight", fumes.transform, new Vector3(0.5f, 0, 0)).sprite = Art("ToxicFumes");
             fumes.gameObject.SetActive(false);
             engine.ToxicFumes = fumes.gameObject;
 
