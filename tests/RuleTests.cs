@@ -156,6 +156,20 @@ namespace IxveRio.DigDig.Tests
         }
 
         [Fact]
+        public void SelectingABoughtCharacterTakesItAtOnce()
+        {
+            var player = Playing("PlayerGold", 50, "Worm", 1);
+            player.Do("CustomizeButton");
+            player.Do("drag -60");
+
+            player.Do("SelectButton");
+
+            Assert.False(Find<CharCustomizationManager>().Panel.gameObject.activeInHierarchy);
+            Assert.Equal("worm", Digger.GetComponent<SpriteRenderer>().sprite.name);
+            Assert.Equal(50, PlayerPrefs.GetInt("PlayerGold"));
+        }
+
+        [Fact]
         public void TooLittleGoldBuysNothingAndEscapeCloses()
         {
             var player = Playing("PlayerGold", 10);
