@@ -5,7 +5,6 @@ using IxveRio.DigDig.Assets.Code.CharCustomization;
 using IxveRio.DigDig.Assets.Code.GUI;
 using IxveRio.DigDig.Assets.Code.Gameplay;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 using static IxveRio.DigDig.Tests.Stage;
