@@ -150,16 +150,21 @@ namespace IxveRio.DigDig.Tests
             Assert.Contains(first.Left.GetComponent<SpriteRenderer>().sprite.name, new[] { "Dirt", "Stone", "Gold", "Clay", "Toxic" });
         }
 
-        [Fact]
-        public void FuelRunsOutAndTheGameIsOver()
+        [Theory]
+        [InlineData(30)]
+        [InlineData(60)]
+        public void FuelRunsOutAndTheGameIsOver(int frameRate)
         {
             var player = Playing("PlayerGold", 4);
+            Application.targetFrameRate = frameRate;
             var gui = Find<GuiManager>();
             var engine = Find<StageEngine>();
             player.Do("left");
             player.Do("left");
 
-            player.Do("wait 28");
+            player.Do("wait 27");
+            Assert.False(Digger.Skull.activeSelf);
+            player.Do("wait 1");
 
             Assert.True(Digger.Skull.activeSelf);
             Assert.Equal(engine.DeathClip, engine.PickupAudioSource.clip);

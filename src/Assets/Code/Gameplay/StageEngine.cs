@@ -153,7 +153,7 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
             {
                 if (_tick + _lastDigTime <= Time.time)
                 {
-                    _character.Fuel -= 0.12f;
+                    _character.Fuel -= 3.6f * Time.deltaTime;
                 }
             }
 
