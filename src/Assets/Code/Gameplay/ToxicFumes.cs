@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace IxveRio.DigDig.Assets.Code.Gameplay
 {
+    [ExecuteInEditMode]
     public class ToxicFumes : MonoBehaviour {
         public float Alpha;
 
@@ -14,7 +15,6 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
             _spriteRenderers = GetComponentsInChildren<SpriteRenderer>(true).ToList();
         }
 
-	    [ExecuteInEditMode]
 	    void Update ()
 	    {
             foreach (SpriteRenderer spriteRenderer in _spriteRenderers)
