@@ -23,7 +23,7 @@ namespace IxveRio.DigDig.Tests
         {
             UnityEngine.Random.InitState(seed);
             var bag = new ShuffleBag();
-            return Enumerable.Range(0, count).Select(i => bag.GetCellPair2()).ToList();
+            return Enumerable.Range(0, count).Select(i => bag.GetCellPair()).ToList();
         }
 
         [Fact]
@@ -31,7 +31,7 @@ namespace IxveRio.DigDig.Tests
         {
             var bag = new ShuffleBag { DirtOnly = true };
 
-            Assert.All(Enumerable.Range(0, 50).Select(i => bag.GetCellPair2()), p => Assert.Equal(BlockType.Dirt, p.Left | p.Right));
+            Assert.All(Enumerable.Range(0, 50).Select(i => bag.GetCellPair()), p => Assert.Equal(BlockType.Dirt, p.Left | p.Right));
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
             Depth = 1;
         }
 
-        public BlockTypePair GetCellPair2()
+        public BlockTypePair GetCellPair()
         {
             BlockTypePair ret = new BlockTypePair();
 

@@ -401,7 +401,7 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
                 first.transform.position = new Vector3(0, -4.5f, 0); ;
                 _steps.Remove(first);
                 _steps.Add(first);
-                first.UpdateBlocks(_bag.GetCellPair2());
+                first.UpdateBlocks(_bag.GetCellPair());
             }
         }
     }
