@@ -166,7 +166,7 @@ namespace IxveRio.DigDig.Player
             manager.OnBeginDrag(Pointer(start));
             for (int i = 1; i <= 10; i++)
             {
-                manager.Test(Pointer(start + new Vector2(distance * i / 10, 0)));
+                manager.OnDrag(Pointer(start + new Vector2(distance * i / 10, 0)));
                 Host.Frame();
             }
             manager.OnDragEnd(Pointer(start + new Vector2(distance, 0)));

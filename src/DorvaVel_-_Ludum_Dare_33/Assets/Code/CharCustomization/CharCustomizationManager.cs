@@ -210,15 +210,15 @@ namespace IxveRio.DigDig.Assets.Code.CharCustomization
         }
 
 
-        public void OnBeginDrag(BaseEventData ped)
+        public void OnBeginDrag(BaseEventData eventData)
         {
-            _dragBegin = (ped as PointerEventData).position;
+            _dragBegin = (eventData as PointerEventData).position;
             _dragLastFramePosition = _dragBegin;
         }
 
-        public void Test(BaseEventData bed)
+        public void OnDrag(BaseEventData eventData)
         {
-            var e = bed as PointerEventData;
+            var e = eventData as PointerEventData;
             var velocity = (_dragLastFramePosition.x - e.position.x) * Time.deltaTime;
             if (Mathf.Abs(velocity) > 0.25)
             {
@@ -240,9 +240,9 @@ namespace IxveRio.DigDig.Assets.Code.CharCustomization
             UpdateButton();
         }
 
-        public void OnDragEnd(BaseEventData bed)
+        public void OnDragEnd(BaseEventData eventData)
         {
-            var e = bed as PointerEventData;
+            var e = eventData as PointerEventData;
 
             var velocity = new Vector2((_dragLastFramePosition.x - e.position.x), 0);
             
