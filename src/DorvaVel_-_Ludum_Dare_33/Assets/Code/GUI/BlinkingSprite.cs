@@ -6,22 +6,22 @@ namespace Assets.Code.GUI
     public class BlinkingSprite : MonoBehaviour
     {
         public float Interval;
-        private Image _spriteRenderer;
+        private Image _image;
         private float _lastBlinkTime;
         private void Awake()
         {
-            _spriteRenderer = GetComponent<Image>();
+            _image = GetComponent<Image>();
         }
 
         private void Update()
         {
             if (_lastBlinkTime + Interval <= Time.time)
             {
-                var a = _spriteRenderer.color.a;
-                var c = _spriteRenderer.color;
+                var a = _image.color.a;
+                var c = _image.color;
                 a = a == 0 ? 1 : 0;
                 c.a = a;
-                _spriteRenderer.color = c;
+                _image.color = c;
                 _lastBlinkTime = Time.time;
             }
         }
