@@ -17,10 +17,8 @@ namespace Assets.Code.GUI
         {
             if (_lastBlinkTime + Interval <= Time.time)
             {
-                var a = _image.color.a;
                 var c = _image.color;
-                a = a == 0 ? 1 : 0;
-                c.a = a;
+                c.a = c.a == 0 ? 1 : 0;
                 _image.color = c;
                 _lastBlinkTime = Time.time;
             }

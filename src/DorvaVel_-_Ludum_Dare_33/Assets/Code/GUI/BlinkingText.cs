@@ -19,10 +19,8 @@ namespace IxveRio.DigDig.Assets.Code.GUI
         {
             if (_lastBlinkTime + Interval <= Time.time)
             {
-                var a = _textComponent.color.a;
                 var c = _textComponent.color;
-                a = a == 0 ? 1 : 0;
-                c.a = a;
+                c.a = c.a == 0 ? 1 : 0;
                 _textComponent.color = c;
                 _lastBlinkTime = Time.time;
             }
