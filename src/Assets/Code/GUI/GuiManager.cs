@@ -387,17 +387,15 @@ namespace IxveRio.DigDig.Assets.Code.GUI
         public void Tweet()
         {
             _twitter = true;
-            var textSign = UnityEngine.Random.Range(0, _tweets.Count);
+            var tweetIndex = UnityEngine.Random.Range(0, _tweets.Count);
 
             TwitterPanel.gameObject.SetActive(true);
             _currentTwitterTexture = _tweetImg.CreateImage(_character.CurrentSprite, _depth);
 
-            Sprite s = Sprite.Create(_currentTwitterTexture, new Rect(0f, 0f, _currentTwitterTexture.width, _currentTwitterTexture.height),
+            TwitterImage.sprite = Sprite.Create(_currentTwitterTexture, new Rect(0f, 0f, _currentTwitterTexture.width, _currentTwitterTexture.height),
                             new Vector2(0.5f, 0.5f));
 
-            TwitterImage.sprite = s;
-
-            _currentTwitterText = _tweets[textSign] + " #DigDig";
+            _currentTwitterText = _tweets[tweetIndex] + " #DigDig";
 
             TwitterInputField.text = _currentTwitterText;
             TwitterInputField.Select();
