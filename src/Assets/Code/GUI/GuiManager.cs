@@ -208,7 +208,7 @@ namespace IxveRio.DigDig.Assets.Code.GUI
 
         private void OnCustomizationEnded(object sender, EventArgs e)
         {
-            _cusomizationManager.OnCustomizationClose -= OnCustomizationEnded;
+            _customizationManager.OnCustomizationClose -= OnCustomizationEnded;
 
             foreach (GameObject customizationObject in CustomizationObjects)
             {
@@ -234,7 +234,7 @@ namespace IxveRio.DigDig.Assets.Code.GUI
         private StageEngine _engine;
         private GameplayCharacter _character;
         private GameplayInput _input;
-        private CharCustomizationManager _cusomizationManager;
+        private CharCustomizationManager _customizationManager;
         private bool _gameplay;
         private int _depth;
         private AdManager _adManager;
@@ -267,7 +267,7 @@ namespace IxveRio.DigDig.Assets.Code.GUI
             _character.OnPlayerLivesCountChanged += OnPlayerLivesCountChanged;
             _character.OnPlayerDeath += OnPlayerDeath;
 
-            _cusomizationManager = FindObjectOfType<CharCustomizationManager>();
+            _customizationManager = FindObjectOfType<CharCustomizationManager>();
             _adManager = FindObjectOfType<AdManager>();
             _tweetImg = FindObjectOfType<TweetImageFactory>();
 
@@ -418,14 +418,14 @@ namespace IxveRio.DigDig.Assets.Code.GUI
 
             _character.gameObject.SetActive(false);
 
-            _cusomizationManager.OnCustomizationClose += OnCustomizationEnded;
+            _customizationManager.OnCustomizationClose += OnCustomizationEnded;
             LeftButton.gameObject.SetActive(false);
             RightButton.gameObject.SetActive(false);
 
             foreach (GameObject tapArrow in TapArrows)
                 tapArrow.SetActive(false);
 
-            _cusomizationManager.Show();
+            _customizationManager.Show();
         }
 
         public void ShowMoreGames()

@@ -54,7 +54,7 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
 
             ret = InsertObstacle(BlockType.Dirt, 0);
 
-            int diff = GetDifficulity(Depth);
+            int diff = GetDifficulty(Depth);
 
             if (_previousPair.Left == BlockType.Diamond || _previousPair.Right == BlockType.Diamond)
             {
@@ -236,8 +236,8 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
             return ret;
         }
 
-        //Difficulity is defined as number out of 1000 (prob)
-        private int GetDifficulity(int depth)
+        //Difficulty is defined as number out of 1000 (prob)
+        private int GetDifficulty(int depth)
         {
             int diff = 0;
 
