@@ -338,11 +338,11 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
             _character.Dig(e.DigDirection == DigDirection.Left ? _currentStep.Left.BlockType : _currentStep.Right.BlockType);
         }
 
-        private void MakeTop(DigDirection digDig)
+        private void MakeTop(DigDirection digDirection)
         {
             int index = _steps.IndexOf(_currentStep) + 1;
 
-            Block targetedBlock = (digDig == DigDirection.Left) ? _steps[index].Left : _steps[index].Right;
+            Block targetedBlock = (digDirection == DigDirection.Left) ? _steps[index].Left : _steps[index].Right;
 
             switch (targetedBlock.BlockType)
             {
