@@ -381,7 +381,7 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
             if (first.transform.position.y >= 6.5f)
             {
                 first.Snap();
-                first.transform.position = new Vector3(0, -4.5f, 0); ;
+                first.transform.position = new Vector3(0, -4.5f, 0);
                 _stepBackgrounds.Remove(first);
                 _stepBackgrounds.Add(first);
             }
@@ -398,7 +398,7 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
             if (first.transform.position.y >= 6.5f)
             {
                 first.Snap();
-                first.transform.position = new Vector3(0, -4.5f, 0); ;
+                first.transform.position = new Vector3(0, -4.5f, 0);
                 _steps.Remove(first);
                 _steps.Add(first);
                 first.UpdateBlocks(_bag.GetCellPair());
