@@ -86,7 +86,7 @@ namespace Assets.Code.Other
                 {
                     //New pixels soon to be colored!
                     Color oldPixel = texture.GetPixel(x, y);
-                    Color[] newPixels = new Color[16];
+                    Color[] newPixels = new Color[scale * scale];
 
                     for (var i = 0; i < scale * scale; ++i)
                     {
