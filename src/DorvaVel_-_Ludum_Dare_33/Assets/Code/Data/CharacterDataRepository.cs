@@ -29,7 +29,7 @@ namespace IxveRio.DigDig.Assets.Code.Data
                 }
                 else
                 {
-                    character.Bought = PlayerPrefs.GetInt(character.Name) == 1 ? true : false;
+                    character.Bought = PlayerPrefs.GetInt(character.Name) == 1;
                 }
 
                 _characters.Add(character);
