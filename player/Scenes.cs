@@ -201,16 +201,16 @@ namespace IxveRio.DigDig.Player
                 var step = World<Step>("Step" + i, null, new Vector3(0, 3.5f - i, 0));
                 foreach (string side in new[] { "left", "right" })
                 {
-                    var block = World<SpriteRenderer>(side, step.transform, new Vector3(side == "left" ? -0.5f : 0.5f, 0, 0));
-                    block.sprite = engine.Dirt;
-                    block.gameObject.AddComponent<ParticleSystem>();
-                    block.gameObject.AddComponent<ParticleSystemRenderer>().material = engine.ParticleDirt;
-                    var dig = block.gameObject.AddComponent<Block>();
-                    dig.DirtMaterial = engine.ParticleDirt;
-                    dig.GoldMaterial = engine.ParticleGold;
-                    dig.DiamondMaterial = engine.ParticleDiamond;
-                    dig.StoneMaterial = stone;
-                    dig.ClayMaterial = clay;
+                    var look = World<SpriteRenderer>(side, step.transform, new Vector3(side == "left" ? -0.5f : 0.5f, 0, 0));
+                    look.sprite = engine.Dirt;
+                    look.gameObject.AddComponent<ParticleSystem>();
+                    look.gameObject.AddComponent<ParticleSystemRenderer>().material = engine.ParticleDirt;
+                    var block = look.gameObject.AddComponent<Block>();
+                    block.DirtMaterial = engine.ParticleDirt;
+                    block.GoldMaterial = engine.ParticleGold;
+                    block.DiamondMaterial = engine.ParticleDiamond;
+                    block.StoneMaterial = stone;
+                    block.ClayMaterial = clay;
                 }
             }
 
