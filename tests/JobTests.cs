@@ -226,6 +226,7 @@ namespace IxveRio.DigDig.Tests
 
             player.Do("drag -60");
             Assert.Equal("Worm", customization.CharacterNameText.text);
+            var place = customization.CurrentImage.rectTransform.anchoredPosition;
             player.Do("SelectButton");
 
             Assert.True(customization.FanfaraAudioSource.isPlaying);
@@ -234,6 +235,7 @@ namespace IxveRio.DigDig.Tests
             Assert.Equal("2/4", customization.CharCounterText.text);
             player.Do("wait 1.5");
             Assert.True(customization.BuyCharacterAnimator.GetBool("Dancing"));
+            Assert.Equal(place, customization.CurrentImage.rectTransform.anchoredPosition);
             player.Do("wait 2.5");
             Assert.False(customization.Panel.gameObject.activeInHierarchy);
 

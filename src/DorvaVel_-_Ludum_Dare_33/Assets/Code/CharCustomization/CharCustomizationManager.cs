@@ -163,6 +163,7 @@ namespace IxveRio.DigDig.Assets.Code.CharCustomization
             }
             CurrentImage.transform.FindChild("Image").gameObject.SetActive(_characters[_currentImage.Index].Bought);
             CurrentImage.rectTransform.rotation = Quaternion.identity;
+            CurrentImage.rectTransform.anchoredPosition = pos;
             CurrentImage.rectTransform.localScale = new Vector3(1f, 1f, 1f);
             
             Invoke("ResetDancingCharPositionScale", 2.5f);
