@@ -104,6 +104,18 @@ namespace IxveRio.DigDig.Tests
         }
 
         [Fact]
+        public void AFuelBlockDustsLikeDirtWhateverItWasBefore()
+        {
+            var player = Playing();
+            var step = Next();
+            step.UpdateBlocks(new BlockTypePair { Left = BlockType.Gold, Right = BlockType.Gold });
+
+            Dig(player, BlockType.TimeBonus);
+
+            Assert.Same(step.Left.DirtMaterial, step.Left.GetComponent<ParticleSystemRenderer>().material);
+        }
+
+        [Fact]
         public void StoneEmptiesAHeartAndFlashesTheDiggerRed()
         {
             var player = Playing();

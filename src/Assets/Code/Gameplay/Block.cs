@@ -67,6 +67,7 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
                     break;
                 case BlockType.TimeBonus:
                     _spriteRenderer.sprite = _engine.TimeBonus;
+                    _particleSystemRenderer.material = DirtMaterial;
                     break;
                 case BlockType.Clay:
                     _spriteRenderer.sprite = _engine.Clay;
