@@ -111,7 +111,7 @@ namespace IxveRio.DigDig.Player
                 }
                 else if (image != null && image.sprite != null && image.color.a > 0 && component.GetComponent<Button>() == null && (group == null || group.alpha > 0))
                 {
-                    lines.Add("image  " + Name(component) + ": " + (image.sprite.name ?? image.sprite.texture.width + "x" + image.sprite.texture.height) + (image.fillAmount < 1 ? string.Format(CultureInfo.InvariantCulture, " fill {0:0.00}", image.fillAmount) : ""));
+                    lines.Add("image  " + Name(component) + ": " + (image.sprite.name ?? image.sprite.texture.width + "x" + image.sprite.texture.height) + (image.type == Image.Type.Filled && image.fillAmount < 1 ? string.Format(CultureInfo.InvariantCulture, " fill {0:0.00}", image.fillAmount) : ""));
                 }
                 else if (input != null)
                 {

@@ -25,6 +25,7 @@ namespace IxveRio.DigDig.Player
         private static void BuildSplash()
         {
             var bar = Picture("LoadingBar", Group("Canvas", null, true), "LoadingBar");
+            bar.type = Image.Type.Filled;
             bar.fillAmount = 0;
             new GameObject("SplashScreen", typeof(SplashScreen)).GetComponent<SplashScreen>().LoadingBar = bar;
         }
@@ -80,6 +81,7 @@ namespace IxveRio.DigDig.Player
             gui.HeartEmpty = Art("HeartEmpty");
             gui.Hearts = new[] { Picture("Heart1", gameplay, "HeartFull"), Picture("Heart2", gameplay, "HeartFull"), Picture("Heart3", gameplay, "HeartFull") };
             gui.FuelIndicator = Picture("FuelBar", gameplay, "Fuel");
+            gui.FuelIndicator.type = Image.Type.Filled;
             gui.GameplayGoldCounter = Label("GoldCounter", gameplay, "0");
             gui.DepthCounter = Label("DepthCounter", gameplay, "0");
             gui.PickUp = PickUp("PickUp", gameplay);

@@ -28,6 +28,7 @@ namespace IxveRio.DigDig.Tests
             }
             Assert.Equal(new[] { 0f, 0.25f, 0.5f, 0.75f, 1f }, fills.Distinct());
             Assert.True(Find<TitleScreenScript>().TitleScreenObjects.All(o => o.activeSelf));
+            Assert.Contains("image  LoadingBar: LoadingBar fill 0.50", Printed(() => new Player.Player(System.Console.Out).Start()));
         }
 
         [Fact]

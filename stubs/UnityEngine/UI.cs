@@ -10,7 +10,15 @@ namespace UnityEngine.UI
         private Color _color = Color.white;
         private float _fillAmount = 1;
 
+        public enum Type
+        {
+            Simple,
+            Filled
+        }
+
         public Sprite sprite { get; set; }
+
+        public Type type { get; set; }
 
         public Color color
         {
