@@ -315,6 +315,7 @@ namespace IxveRio.DigDig.Player
             {
                 var texture = new Texture2D(width, height);
                 texture.SetPixels(Enumerable.Repeat(color, width * height).ToArray());
+                texture.Apply();
                 sprite = Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
                 sprite.name = name;
                 _art[name] = sprite;
