@@ -111,6 +111,19 @@ namespace IxveRio.DigDig.Tests
         }
 
         [Fact]
+        public void AResetWhileTheRowsScrollPutsThemBack()
+        {
+            var player = Playing();
+            player.Do("left");
+            Find<GuiManager>().LeftButton.onClick.Invoke();
+
+            Find<StageEngine>().Reset();
+            player.Do("wait 1");
+
+            Assert.Equal(new[] { 3.5f, 0.5f, -2.5f, -5.5f }, UnityEngine.Object.FindObjectsOfType<StepBackground>().Select(b => b.transform.position.y));
+        }
+
+        [Fact]
         public void DeathIsToldOnce()
         {
             var player = Playing();

@@ -27,6 +27,8 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
 
         public virtual void Reset()
         {
+            StopCoroutine("Lerp");
+            _isMoving = false;
             transform.position = _initialPosition;
         }
 
