@@ -118,6 +118,13 @@ namespace UnityEngine
         {
         }
 
+        internal override void Release()
+        {
+            _pixels = new Color[0];
+            width = 0;
+            height = 0;
+        }
+
         public byte[] EncodeToPNG()
         {
             var data = new byte[width * height * 4];

@@ -38,6 +38,15 @@ namespace UnityEngine
         {
             return Host.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.Components).OfType<T>().ToArray();
         }
+
+        public static void Destroy(Object obj)
+        {
+            obj.Release();
+        }
+
+        internal virtual void Release()
+        {
+        }
     }
 
     public class GameObject : Object

@@ -23,6 +23,8 @@ namespace Assets.Code.Other
             //Layering
             Layer(backgroundTexture, characterTexture, 440, 140);
             Layer(backgroundTexture, handsTexture, 440, 140);
+            Destroy(characterTexture);
+            Destroy(handsTexture);
             
             string scoreText = score.ToString();
             List<int> scoreDigits = new List<int>();
@@ -47,6 +49,7 @@ namespace Assets.Code.Other
                 texture.Apply();
 
                 Layer(backgroundTexture, texture, 600 - (i * 60), 35);
+                Destroy(texture);
             }
 
             return backgroundTexture;
