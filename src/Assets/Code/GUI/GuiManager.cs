@@ -390,6 +390,11 @@ namespace IxveRio.DigDig.Assets.Code.GUI
             var tweetIndex = UnityEngine.Random.Range(0, _tweets.Count);
 
             TwitterPanel.gameObject.SetActive(true);
+            if (_currentTwitterTexture != null)
+            {
+                Destroy(TwitterImage.sprite);
+                Destroy(_currentTwitterTexture);
+            }
             _currentTwitterTexture = _tweetImg.CreateImage(_character.CurrentSprite, _depth);
 
             TwitterImage.sprite = Sprite.Create(_currentTwitterTexture, new Rect(0f, 0f, _currentTwitterTexture.width, _currentTwitterTexture.height),
