@@ -27,8 +27,7 @@ namespace IxveRio.DigDig.Assets.Code.Gameplay
 
         public virtual void Reset()
         {
-            StopCoroutine("Lerp");
-            _isMoving = false;
+            Snap();
             transform.position = _initialPosition;
         }
 
